@@ -249,10 +249,8 @@ public class UserDataManager
 
 			uniqueID += Application.systemLanguage;
 			uniqueID += string.Format("{0:X}", (int) ( Convert.ToInt32(unixTime) ));
-			// Convert.ToInt32 rounds rather than truncates. It throws OverflowException once
-			// Time.time passes about 2147.48 seconds, because that times 1000000 exceeds
-			// int.MaxValue.
-			uniqueID += string.Format("{0:X}", (int) ( Convert.ToInt32(Time.time * 1000000) ));
+			// Convert.ToInt64 rounds rather than truncates; it does not overflow at any play time.
+			uniqueID += string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000));
 			uniqueID += string.Format("{0:X}", random.Next(1000000000));
 
 			Debug.Log("Generated Unique ID: " + uniqueID);
