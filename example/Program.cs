@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+    static readonly Dictionary<Component, string> shown = new Dictionary<Component, string>();
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static double last;
 
@@ -34,9 +34,10 @@ public static class Program
             lines.CompleteAdding();
         }) { IsBackground = true }.Start();
 
+        bool quit = false;
+        Application.quitting += () => quit = true;
         Frames(0.5f);
-        PrintTexts();
-        while (true)
+        while (!quit)
         {
             string line;
             if (!lines.TryTake(out line, 15))
@@ -61,7 +62,6 @@ public static class Program
                 Console.WriteLine("[error] " + (e is TargetInvocationException ? e.InnerException : e));
             }
             Frames(0.1f);
-            PrintTexts();
         }
         server.Stop();
     }
@@ -77,6 +77,7 @@ public static class Program
             double now = clock.Elapsed.TotalSeconds;
             Host.Step((float)Math.Max(now - last, 0.001));
             last = now;
+            PrintTexts();
             Thread.Sleep(15);
         } while (clock.Elapsed.TotalSeconds < end);
     }
@@ -116,20 +117,23 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints each active Text whose text changed since the last print.
+    /// Prints each active Text whose text, and each sprite renderer whose sprite, changed since the last print.
     /// </summary>
     static void PrintTexts()
     {
         foreach (Text text in Host.FindAll<Text>())
-        {
-            if (text == null || !text.gameObject.activeInHierarchy)
-                continue;
-            string old;
-            if (shown.TryGetValue(text, out old) && old == text.text)
-                continue;
-            shown[text] = text.text;
-            if (!string.IsNullOrEmpty(text.text))
-                Console.WriteLine("[screen] " + Scenes.PathOf(text.transform) + ": " + text.text);
-        }
+            Print(text, text.text);
+        foreach (SpriteRenderer sr in Host.FindAll<SpriteRenderer>())
+            Print(sr, sr.sprite == null ? string.Empty : sr.sprite.name);
+    }
+
+    static void Print(Component c, string value)
+    {
+        string old;
+        if (c == null || !c.gameObject.activeInHierarchy || (shown.TryGetValue(c, out old) && old == value))
+            return;
+        shown[c] = value;
+        if (!string.IsNullOrEmpty(value))
+            Console.WriteLine("[screen] " + Scenes.PathOf(c.transform) + ": " + value);
     }
 }

@@ -47,7 +47,7 @@ public static class Scenes
                 s.ShopRolls = Sprites("shop_rolls_", 6);
                 s.ShopGems = Sprites("shop_gems_", 6);
                 s.ShopTop = Sprites("shop_top_", 6);
-                s.sprites = Sprites("building_", 10);
+                s.sprites = Enumerable.Range(0, 5).Select(i => new Sprite { name = string.Format("building_{0:00}", i) }).ToArray();
             });
         }
         var canvas = new GameObject("Canvas").transform;
@@ -94,7 +94,11 @@ public static class Scenes
             p.roomTypes = Board;
         });
         Add<GamePanel>("GamePanel", canvas);
-        Add<BuildingPanel>("BuildingPanel", canvas);
+        Add<BuildingPanel>("BuildingPanel", canvas, p =>
+        {
+            p.txtName = Children<Text>(p.gameObject, "txtName", 5);
+            p.txtLevel = Children<Text>(p.gameObject, "txtLevel", 5);
+        });
         Add<PVPPanel>("PVPPanel", canvas, p =>
         {
             p.texSafe = Sprites("safe_", 3);
@@ -121,7 +125,7 @@ public static class Scenes
         Popup<ExitPopup>("ExitPopup", canvas);
         Popup<ShopPopup>("ShopPopup", canvas, p =>
         {
-            p.items = Children<Transform>(p.gameObject, "item", 6).Select(t => t.gameObject).ToArray();
+            p.items = Enumerable.Range(0, 6).Select(i => Child("item" + i, p.transform)).ToArray();
             p.txtDesc = p.items.Select(i => Add<Text>("txtDesc", i.transform)).ToArray();
             p.txtPrice = p.items.Select(i => Add<Text>("txtPrice", i.transform)).ToArray();
             p.imgItem = p.items.Select(i => Add<Image>("imgItem", i.transform)).ToArray();
@@ -162,12 +166,17 @@ public static class Scenes
         });
     }
 
-    static T Add<T>(string name, Transform parent, Action<T> setup = null) where T : Component
+    static GameObject Child(string name, Transform parent)
     {
         var go = new GameObject(name);
         if (parent != null)
             go.transform.SetParent(parent);
-        return Host.Add(go, setup);
+        return go;
+    }
+
+    static T Add<T>(string name, Transform parent, Action<T> setup = null) where T : Component
+    {
+        return Host.Add(Child(name, parent), setup);
     }
 
     /// <summary>
@@ -175,9 +184,8 @@ public static class Scenes
     /// </summary>
     static T Popup<T>(string name, Transform parent, Action<T> setup = null) where T : Component
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        new GameObject("Box").transform.SetParent(go.transform);
+        var go = Child(name, parent);
+        Child("Box", go.transform);
         return Host.Add(go, setup);
     }
 

@@ -26,6 +26,7 @@ public static class UserController
 
     public static void Clear()
     {
+        onRankingChanged = null;
         Ranking.Clear();
         UserIndex = 0;
     }

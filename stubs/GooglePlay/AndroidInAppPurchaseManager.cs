@@ -78,6 +78,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
                 records[p.token] = p;
             inventory.purchases.Add(p);
         }
+        Console.WriteLine("[billing] purchase " + sku + (p != null ? " paid" : " refused: unpaid"));
         Later(() => ActionProductPurchased, p != null, p);
     }
 
