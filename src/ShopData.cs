@@ -67,7 +67,7 @@ public class ShopData : BaseDataContainer<ShopData.eType, ShopData.Data>  {
                                 
                                 // Replaces the sheet price and doubles with each 0.05 step: rate
                                 // 0.5 gives 10, 0.6 gives 40, 0.9 gives 2560.
-                                price = 10 * (int)UnityEngine.Mathf.Pow(2, (UserData.Current.PVPRate - 0.5f) / 0.05f);
+                                price = 10 * (int)UnityEngine.Mathf.Pow(2, UnityEngine.Mathf.RoundToInt((UserData.Current.PVPRate - 0.5f) / 0.05f));
                                 break;
                             default:
                                 desc = string.Format("${0:N0}", count);

@@ -1,6 +1,8 @@
 // What every test starts from: a fresh engine, a fresh server stand-in and the game's scenes from the example.
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
@@ -25,6 +27,8 @@ public abstract class GameTest : IDisposable
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType))
                     f.SetValue(null, null);
         typeof(UserData).GetProperty("LastLogin").SetValue(null, 0);
+        foreach (Type t in typeof(AdPopup).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(BasePopup<>)))
+            ((IList)t.BaseType.GetField("list", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         AndroidInAppPurchaseManager.SetPaying(false);
         FB.LogOut();
         LoadingPanel.IsLogout = false;

@@ -1,4 +1,5 @@
-// Stands in for the Unity engine's WWW: an HTTP GET on a worker thread, waited on by coroutines.
+// Stands in for the Unity engine's WWW: an HTTP GET on a worker thread, waited on by coroutines. Only this machine is
+// reached here: an address elsewhere fails as it would on a device with no network.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -20,6 +21,7 @@ namespace UnityEngine
             {
                 try
                 {
+                    if (!new Uri(url).IsLoopback) throw new HttpRequestException("no network beyond this machine");
                     using (var r = await client.GetAsync(url))
                     {
                         data = await r.Content.ReadAsByteArrayAsync();
