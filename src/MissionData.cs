@@ -1,15 +1,3 @@
-public class MissionData : BaseDataContainer<int, MissionData.Data>
+public class MissionData : BaseDataContainer<int, BaseData<int>>
 {
-    public class Data : BaseData<int>
-    {
-        const int INDEX_DESC = 3;
-
-        public string desc;
-
-        public override void Init(string docName, int seq)
-        {
-            base.Init(docName, seq);
-            desc = GoogleDocsLocalization.Instance.Get(GoogleDocAPI.GetValue<string>(docName, seq + 1, INDEX_DESC, string.Empty));
-        }
-    }
 }

@@ -39,6 +39,17 @@ public class PlayTests : GameTest
         Assert.DoesNotContain("[error]", output.ToString());
     }
 
+    [Fact]
+    public void NoRollsLeftOpensTheRollsShop()
+    {
+        Play();
+        U.Rolls = 0;
+        UIDice.Instance.OnBtnRollPress();
+        Assert.Equal(UIDice.eDiceState.Idle, UIDice.Instance.State);
+        Assert.Equal(1, ShopPopup.Count);
+        Assert.Equal(L("not_enough_rolls"), SSingleton<UIMessage>.Instance.txtTitle.text);
+    }
+
     [Theory]
     [InlineData(12, 1, 2, 5000, 0, 12, 2000, "+$2,000")]
     [InlineData(22, 0, 2, 10000, 0, 22, 0.06, "+6%")]
