@@ -54,6 +54,24 @@ public class GamePanel : MonoBehaviour
         SSingleton<RankingPanel>.Instance.gameObject.SetActive(false);
         UIDice.Instance.SetOnDice(dice => Player.Instance.Move(dice));
         Player.Instance.AddOnMoved(OnMoved);
+        TimeManager.Instance.AddTimerHandler(ChargeRolls);
+    }
+
+    /// <summary>
+    /// While rolls are full, RollsTime follows the clock; once RollsInterval has passed below full, they are charged back.
+    /// </summary>
+    void ChargeRolls(long time)
+    {
+        var user = UserData.Current;
+        if (user.Rolls >= user.RollsMax)
+        {
+            user.RollsTime = time;
+        }
+        else if (time - user.RollsTime >= user.RollsInterval)
+        {
+            user.Rolls = user.RollsMax;
+            user.RollsTime = time;
+        }
     }
 
     void Update()

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The shop of one ShopData type: rolls bought with gems, gems bought through the store.
+/// The shop of one ShopData type: rolls, money and the battle upgrade bought with gems, gems bought through the store,
+/// and the free ad offers.
 /// </summary>
 public class ShopPopup : BasePopup<ShopPopup>
 {
@@ -48,20 +49,40 @@ public class ShopPopup : BasePopup<ShopPopup>
             return;
         var row = rows[slot];
         var user = UserData.Current;
+        if (row.type == ShopData.eType.Gems)
+        {
+            BillingManager.Instance.Purchase(row.id);
+            return;
+        }
+        // Top rows 0 and 1 are the free ad offers; the battle upgrade ends at 0.9.
+        if (row.type == ShopData.eType.Top && row.index <= 1)
+        {
+            SSingleton<AdPopup>.Instance.Show(row.index == 0 ? AdPopup.eType.Rolls : AdPopup.eType.Gem);
+            return;
+        }
+        if (row.type == ShopData.eType.Top && row.index == 4 && user.PVPRate >= 0.9f)
+            return;
+        if (user.Gem < row.price)
+        {
+            SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gems"));
+            return;
+        }
+        user.Gem -= row.price;
         if (row.type == ShopData.eType.Rolls)
         {
-            if (user.Gem < row.price)
-            {
-                SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gems"));
-                return;
-            }
-            user.Gem -= row.price;
             user.Rolls += row.count;
             SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_rolls", row.count));
         }
-        else if (row.type == ShopData.eType.Gems)
+        else if (row.index == 4)
         {
-            BillingManager.Instance.Purchase(row.id);
+            user.PVPRate += 0.05f;
+            // The upgrade row is built from PVPRate when the sheet loads.
+            DataManager.Shop.Init("Shop");
+            Show(row.type);
+        }
+        else
+        {
+            GamePanel.Instance.Score += row.count;
         }
     }
 

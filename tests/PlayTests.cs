@@ -9,10 +9,15 @@ public class PlayTests : GameTest
     static UserData U => UserData.Current;
     static string L(string key) => GoogleDocsLocalization.Instance.Get(key);
 
+    /// <summary>
+    /// Past the tutorial, a tick after the server's clock is in (a fresh profile's clock starts at 0 until then).
+    /// </summary>
     void Play()
     {
         StartGame();
         U.Tutorial = DataManager.Tutorial.GetCount();
+        Assert.True(Until(() => TimeManager.Instance.IsSynced));
+        Host.RunFor(1f);
     }
 
     [Fact]
@@ -40,14 +45,52 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void NoRollsLeftOpensTheRollsShop()
+    public void NoRollsLeftOpensTheRollsShopAndTheyComeBackAfterTheInterval()
     {
         Play();
         U.Rolls = 0;
+        Host.RunFor(2f);
         UIDice.Instance.OnBtnRollPress();
         Assert.Equal(UIDice.eDiceState.Idle, UIDice.Instance.State);
         Assert.Equal(1, ShopPopup.Count);
         Assert.Equal(L("not_enough_rolls"), SSingleton<UIMessage>.Instance.txtTitle.text);
+        Assert.Matches("^Next roll in 59:5[0-9]$", SSingleton<UIMessage>.Instance.txtMessage.text);
+        Host.RunFor(3590f, 1f);
+        Assert.Equal(0, U.Rolls);
+        Host.RunFor(10f, 1f);
+        Assert.Equal(50, U.Rolls);
+        UIDice.Instance.OnBtnRollPress();
+        Assert.Equal(UIDice.eDiceState.Press, UIDice.Instance.State);
+    }
+
+    [Fact]
+    public void ShopTopRowsUpgradeBattleBuyMoneyAndOpenAdOffers()
+    {
+        Play();
+        var p = ShopPopup.Instance;
+        p.Show(ShopData.eType.Top);
+        Assert.Equal(("Battle win rate 0.50 → 0.55", "10"), (p.txtDesc[3].text, p.txtPrice[3].text));
+        U.Gem = 10;
+        p.OnBtnBuy(3);
+        Assert.Equal((0, 0.55f), (U.Gem, U.PVPRate));
+        Assert.Equal(("Battle win rate 0.55 → 0.60", "20"), (p.txtDesc[3].text, p.txtPrice[3].text));
+        U.Gem = 19;
+        p.OnBtnBuy(3);
+        Assert.Equal((19, 0.55f), (U.Gem, U.PVPRate));
+        Assert.Equal(L("not_enough_gems"), UIMessage.Instance.txtMessage.text);
+        U.Gem = 2540 + 5;
+        for (int i = 0; i < 8; i++)
+            p.OnBtnBuy(3);
+        Assert.Equal(("Battle win rate 0.90 (max)", 5), (p.txtDesc[3].text, U.Gem));
+        p.OnBtnBuy(2);
+        Assert.Equal((0, 11000d), (U.Gem, GamePanel.Instance.Score));
+        p.OnBtnBuy(0);
+        Assert.Equal((true, L("popup_ad_message_roll")), (AdPopup.Instance.Visible, AdPopup.Instance.txtDesc.text));
+        AdPopup.Instance.OnBtnCancel();
+        SSingleton<AdMob>.Instance.LoadVideo();
+        Host.RunFor(1f);
+        p.OnBtnBuy(1);
+        Assert.Equal((true, L("popup_ad_message_gem")), (AdPopup.Instance.Visible, AdPopup.Instance.txtDesc.text));
     }
 
     [Theory]
