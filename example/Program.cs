@@ -117,7 +117,7 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints each active Text whose text, and each sprite renderer whose sprite, changed since the last print.
+    /// Prints each active Text whose text, and each sprite renderer whose sprite, changed since the last print or was shown again.
     /// </summary>
     static void PrintTexts()
     {
@@ -130,10 +130,16 @@ public static class Program
     static void Print(Component c, string value)
     {
         string old;
-        if (c == null || !c.gameObject.activeInHierarchy || (shown.TryGetValue(c, out old) && old == value))
+        if (c == null)
             return;
-        shown[c] = value;
-        if (!string.IsNullOrEmpty(value))
-            Console.WriteLine("[screen] " + Scenes.PathOf(c.transform) + ": " + value);
+        // A hidden one is forgotten, so shown again it prints again.
+        if (!c.gameObject.activeInHierarchy)
+            shown.Remove(c);
+        else if (!shown.TryGetValue(c, out old) || old != value)
+        {
+            shown[c] = value;
+            if (!string.IsNullOrEmpty(value))
+                Console.WriteLine("[screen] " + Scenes.PathOf(c.transform) + ": " + value);
+        }
     }
 }

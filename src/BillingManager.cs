@@ -135,9 +135,13 @@ public class BillingManager : MonoBehaviour
         // If the store gives no price, the local price is used, formatted with a leading backslash
         // and digit grouping. With neither, the result is empty.
         if(price.Length == 0) {
-            if(this.price.Count == 0)
-                for(int i = 0; i < DataManager.Shop.GetCount(); i++)
-                    if(DataManager.Shop[i].type == ShopData.eType.Gems) this.price[DataManager.Shop[i].id] = DataManager.Shop[i].price;
+            if(this.price.Count == 0) {
+                for(int i = 0; i < DataManager.Shop.GetCount(); i++) {
+                    if(DataManager.Shop[i].type == ShopData.eType.Gems) {
+                        this.price[DataManager.Shop[i].id] = DataManager.Shop[i].price;
+                    }
+                }
+            }
             if(this.price.ContainsKey(item)) {
                 price = string.Format("\\{0:N0}", this.price[item]);
             }

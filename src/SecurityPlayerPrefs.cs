@@ -9,15 +9,16 @@ using UnityEngine;
 /// </summary>
 public static class SecurityPlayerPrefs
 {
-    static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("soldefen.security.playerprefs"));
-    static readonly byte[] iv = MD5.HashData(key);
+    static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("soldefen.security.playerprefs"));
+    static readonly byte[] iv = MD5.Create().ComputeHash(key);
 
     static string Encrypt(string value)
     {
         using (Aes aes = Aes.Create())
+        using (ICryptoTransform encryptor = aes.CreateEncryptor(key, iv))
         {
-            aes.Key = key;
-            return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(value), iv));
+            byte[] bytes = Encoding.UTF8.GetBytes(value);
+            return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
         }
     }
 
@@ -29,9 +30,10 @@ public static class SecurityPlayerPrefs
         try
         {
             using (Aes aes = Aes.Create())
+            using (ICryptoTransform decryptor = aes.CreateDecryptor(key, iv))
             {
-                aes.Key = key;
-                return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(raw), iv));
+                byte[] bytes = Convert.FromBase64String(raw);
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, 0, bytes.Length));
             }
         }
         catch (Exception)

@@ -15,14 +15,45 @@ public static class UserController
     public static List<pRanking> Ranking = new List<pRanking>();
     public static int UserIndex;
 
-    public static void Version(ResponseHandler handler) { Send("Version", new BaseProtocol(), handler); }
-    public static void Login(pBase request, ResponseHandler handler) { Send("Login", WithUser(request), handler); }
-    public static void Update(pBase request, ResponseHandler handler) { Send("Update", WithUser(request), handler); }
-    public static void UpdateScore(pBase request, ResponseHandler handler) { SendRanking("UpdateScore", request, handler); }
-    public static void GetRanking(pBase request, ResponseHandler handler) { SendRanking("GetRanking", request, handler); }
-    public static void CheckExist(pCheckExist request, ResponseHandler handler) { Send("CheckExist", request, handler); }
-    public static void CouponCheck(pCoupon request, ResponseHandler handler) { Send("CouponCheck", request, handler); }
-    public static void IAP(pIAP request, ResponseHandler handler) { Send("IAP", request, handler); }
+    public static void Version(ResponseHandler handler)
+    {
+        Send("Version", new BaseProtocol(), handler);
+    }
+
+    public static void Login(pBase request, ResponseHandler handler)
+    {
+        Send("Login", WithUser(request), handler);
+    }
+
+    public static void Update(pBase request, ResponseHandler handler)
+    {
+        Send("Update", WithUser(request), handler);
+    }
+
+    public static void UpdateScore(pBase request, ResponseHandler handler)
+    {
+        SendRanking("UpdateScore", request, handler);
+    }
+
+    public static void GetRanking(pBase request, ResponseHandler handler)
+    {
+        SendRanking("GetRanking", request, handler);
+    }
+
+    public static void CheckExist(pCheckExist request, ResponseHandler handler)
+    {
+        Send("CheckExist", request, handler);
+    }
+
+    public static void CouponCheck(pCoupon request, ResponseHandler handler)
+    {
+        Send("CouponCheck", request, handler);
+    }
+
+    public static void IAP(pIAP request, ResponseHandler handler)
+    {
+        Send("IAP", request, handler);
+    }
 
     public static void Clear()
     {
@@ -68,8 +99,13 @@ public static class UserController
             object answer = null;
             if (r.exception == null && r.response != null && r.response.status == 200)
             {
-                try { answer = JsonConvert.DeserializeObject(r.response.Text, request.GetType()); }
-                catch (JsonException) { }
+                try
+                {
+                    answer = JsonConvert.DeserializeObject(r.response.Text, request.GetType());
+                }
+                catch (JsonException)
+                {
+                }
             }
             if (answer == null)
                 MessagePopup.Show(GoogleDocsLocalization.Instance.Get("message_network_unreachable"));

@@ -15,24 +15,19 @@ namespace UnityEngine
         string _name = "";
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => id;
         public override bool Equals(object other) => (other == null || other is Object) && this == (Object)other;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.dead;
-        public static implicit operator bool(Object o) => Alive(o);
         public static bool operator ==(Object a, Object b) =>
             ReferenceEquals(b, null) ? !Alive(a) : ReferenceEquals(a, null) ? !Alive(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         internal Object Copy() { var o = (Object)MemberwiseClone(); o.id = Interlocked.Increment(ref lastId); return o; }
 
-        public static void Destroy(Object obj, float t = 0f) => Host.Destroy(obj, t);
         public static void DontDestroyOnLoad(Object target) { var g = Host.GoOf(target); if (g != null) g.keep = true; }
         public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Host.Clone(original, parent);
-        public static Object Instantiate(Object original) => Host.Clone(original, null);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Host.all.FirstOrDefault(c => !c.dead && type.IsInstanceOfType(c) && c.go.activeInHierarchy);
     }
@@ -45,7 +40,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
         internal GameObject(string name, bool full)
         {
             this.name = name;
@@ -99,10 +93,6 @@ namespace UnityEngine
             set { if (go == null) base.name = value; else go.name = value; }
         }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         internal virtual void OnCopy() { }
     }
 
@@ -140,9 +130,6 @@ namespace UnityEngine
             c.Advance();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.routines) if (c.owner == this && c.first == routine) c.done = true; }
-        public void StopAllCoroutines() => Host.StopAll(this);
     }
 
     public class Transform : Component, IEnumerable
@@ -195,8 +182,6 @@ namespace UnityEngine
             }
             if (was != go.activeInHierarchy) Host.SetLive(go, !was);
         }
-        public int childCount => kids.Count;
-        public Transform GetChild(int index) => kids[index];
         public Transform Find(string n)
         {
             var t = this;
@@ -204,7 +189,6 @@ namespace UnityEngine
                 if ((t = t.kids.FirstOrDefault(k => k.name == part)) == null) return null;
             return t;
         }
-        public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = rot * Quaternion.Euler(xAngle, yAngle, zAngle);
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
         internal override void OnCopy() { kids = new(); parentT = null; }
     }
@@ -212,7 +196,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
     }
 
     public class YieldInstruction { }
@@ -234,14 +217,13 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator first;
         internal Stack<IEnumerator> stack = new();
         internal bool done;
         internal int after, eof = -1;
         internal double until;
         internal Coroutine on;
 
-        internal Coroutine(MonoBehaviour o, IEnumerator e) { owner = o; first = e; stack.Push(e); }
+        internal Coroutine(MonoBehaviour o, IEnumerator e) { owner = o; stack.Push(e); }
 
         internal bool Ready(bool eofPhase) => eofPhase ? eof >= 0 && eof <= Host.frame
             : eof < 0 && Host.frame > after && Host.now + 1e-6 >= until && (on == null || on.done);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -16,9 +15,9 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Console.WriteLine("[error] " + exception);
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
-    public enum SystemLanguage { Chinese, English, French, German, Japanese, Korean, Spanish, Unknown }
+    public enum SystemLanguage { English, Korean }
 
     public static class Application
     {
@@ -48,14 +47,8 @@ namespace UnityEngine
         static readonly Dictionary<string, object> store = new();
         static T Get<T>(string key, T d) => store.TryGetValue(key, out var v) && v is T t ? t : d;
         static void Set(string key, object v) => store[key] = v;
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
-        public static bool HasKey(string key) => store.ContainsKey(key);
-        public static void DeleteKey(string key) => store.Remove(key);
         public static void DeleteAll() => store.Clear();
         public static void Save() { }
     }
@@ -63,14 +56,13 @@ namespace UnityEngine
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             var name = path.Substring(path.LastIndexOf('/') + 1);
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
                 var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".csv");
-                return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = name } : null;
+                return File.Exists(file) ? new TextAsset { text = File.ReadAllText(file), name = name } : null;
             }
             if (type != typeof(Sprite) && type != typeof(Texture2D) && type != typeof(AudioClip)) return null;
             var art = (Object)Activator.CreateInstance(type);
@@ -81,10 +73,7 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
-        public TextAsset(string text) => this.text = text;
-        public string text { get; private set; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
+        public string text { get; internal set; }
     }
 
     public class Sprite : Object { }
@@ -101,20 +90,16 @@ namespace UnityEngine
     {
         public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
     }
 
     public class Renderer : Component
     {
         public Material material;
-        public bool enabled = true;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Camera : Behaviour
@@ -138,11 +123,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool mute;
-        public void Play() => Say(clip);
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Say(clip);
-        void Say(AudioClip c) { if (c != null && !mute) Console.WriteLine("[sound] " + c.name); }
+        public void PlayOneShot(AudioClip clip) { if (clip != null) Console.WriteLine("[sound] " + clip.name); }
     }
 
     public class AndroidJavaObject { }

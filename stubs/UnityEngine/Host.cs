@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static List<Coroutine> routines = new();
         internal static List<(string name, Action build)> scenes = new();
         static List<Action> queued = new();
-        static List<(Object o, double at)> doomed = new();
         internal static int frame;
         internal static bool inStep, inEof;
         internal static double now;
@@ -26,21 +25,18 @@ namespace UnityEngine
         static AsyncOperation pendingOp;
 
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        const int AWAKE = 0, ENABLE = 1, START = 2, UPDATE = 3, FIXED = 4, LATE = 5, DISABLE = 6, DESTROY = 7, PAUSE = 8;
-        static readonly string[] names = { "Awake", "OnEnable", "Start", "Update", "FixedUpdate", "LateUpdate", "OnDisable", "OnDestroy", "OnApplicationPause" };
+        const int AWAKE = 0, ENABLE = 1, START = 2, UPDATE = 3, FIXED = 4, LATE = 5, DISABLE = 6, DESTROY = 7;
+        static readonly string[] names = { "Awake", "OnEnable", "Start", "Update", "FixedUpdate", "LateUpdate", "OnDisable", "OnDestroy" };
         static Dictionary<Type, MethodInfo[]> cache = new();
 
         public static void AddScene(string name, Action build) => scenes.Add((name, build));
         public static void NextFrame(Action action) { lock (queued) queued.Add(action); }
         public static IEnumerable<T> FindAll<T>() where T : Component => all.Where(c => !c.dead).OfType<T>().ToList();
 
-        /// <summary>Calls OnApplicationPause(paused) on every active and enabled behaviour.</summary>
-        public static void Pause(bool paused) { foreach (var b in behs.ToArray()) if (b.live) Call(b, PAUSE, paused); }
-
         public static void Reset()
         {
             foreach (var g in objects.ToArray()) if (!g.dead && g.tf.parentT == null) Kill(g);
-            objects.Clear(); all.Clear(); behs.Clear(); routines.Clear(); scenes.Clear(); doomed.Clear();
+            objects.Clear(); all.Clear(); behs.Clear(); routines.Clear(); scenes.Clear();
             lock (queued) queued.Clear();
             PlayerPrefs.DeleteAll();
             Layers = new();
@@ -80,8 +76,6 @@ namespace UnityEngine
                     Switch(i);
                     if (op != null) { op.done = true; op.progress = 1f; }
                 }
-                foreach (var d in doomed.ToArray())
-                    if (d.at <= now + 1e-6) { doomed.Remove(d); Kill(d.o); }
                 objects.RemoveAll(g => g.dead); all.RemoveAll(c => c.dead); behs.RemoveAll(b => b.dead);
             }
             finally { inStep = inEof = false; }
@@ -168,7 +162,7 @@ namespace UnityEngine
             if (c is Behaviour b) behs.Add(b);
         }
 
-        internal static void Call(Behaviour b, int k, object arg = null)
+        internal static void Call(Behaviour b, int k)
         {
             var t = b.GetType();
             if (!cache.TryGetValue(t, out var ms))
@@ -176,9 +170,9 @@ namespace UnityEngine
                 cache[t] = ms = new MethodInfo[names.Length];
                 for (int i = 0; i < ms.Length; i++)
                     for (var x = t; x != null && ms[i] == null; x = x.BaseType)
-                        ms[i] = x.GetMethod(names[i], Fields, null, i == PAUSE ? new[] { typeof(bool) } : Type.EmptyTypes, null);
+                        ms[i] = x.GetMethod(names[i], Fields, null, Type.EmptyTypes, null);
             }
-            try { ms[k]?.Invoke(b, k == PAUSE ? new[] { arg } : null); }
+            try { ms[k]?.Invoke(b, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
@@ -214,23 +208,12 @@ namespace UnityEngine
             routines.RemoveAll(c => c.done);
         }
 
-        internal static void Destroy(Object o, float t)
+        internal static void Kill(GameObject g)
         {
-            if (t <= 0 && !inStep) Kill(o);
-            else if (!ReferenceEquals(o, null)) doomed.Add((o, now + t));
-        }
-
-        internal static void Kill(Object o)
-        {
-            if (!Object.Alive(o)) return;
-            if (o is GameObject g)
-            {
-                if (g.activeInHierarchy) SetLive(g, false);
-                g.tf.parentT?.kids.Remove(g.tf);
-                Bury(g);
-            }
-            else if (o is Component c && c is not Transform) { Sleep(c, true); End(c); c.go.comps.Remove(c); }
-            else if (o is not Component) o.dead = true;
+            if (!Object.Alive(g)) return;
+            if (g.activeInHierarchy) SetLive(g, false);
+            g.tf.parentT?.kids.Remove(g.tf);
+            Bury(g);
         }
 
         static void Bury(GameObject g)
@@ -338,7 +321,6 @@ namespace UnityEngine
     public class AsyncOperation : CustomYieldInstruction
     {
         internal bool done;
-        public bool isDone => done;
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public override bool keepWaiting => !done;
@@ -358,7 +340,6 @@ namespace UnityEngine.SceneManagement
     {
         public static Scene GetActiveScene() => Host.active;
         public static void LoadScene(int sceneBuildIndex) => Host.Load(sceneBuildIndex, null);
-        public static void LoadScene(string sceneName) => Host.Load(Host.IndexOf(sceneName), null);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             var op = new AsyncOperation();

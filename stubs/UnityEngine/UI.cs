@@ -1,26 +1,15 @@
 // Stands in for the Unity engine's UI (UnityEngine.UI) and its events (UnityEngine.Events).
-using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
-    public class UnityEvent
-    {
-        List<UnityAction> calls = new();
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-    }
+    public class UnityEvent { }
 }
 
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
         public RectTransform rectTransform => transform as RectTransform;
     }
 

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new() { Timeout = TimeSpan.FromSeconds(5) };
         volatile bool done;
@@ -34,12 +34,10 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone => done;
         public string error => done ? err : null;
         public byte[] bytes => done && data != null ? data : new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
         public Texture2D texture => done && err == null ? new Texture2D() : null;
         public override bool keepWaiting => !done;
-        public void Dispose() { }
     }
 }
