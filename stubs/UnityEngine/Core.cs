@@ -27,7 +27,7 @@ namespace UnityEngine
         internal Object Copy() { var o = (Object)MemberwiseClone(); o.id = Interlocked.Increment(ref lastId); return o; }
 
         public static void DontDestroyOnLoad(Object target) { var g = Host.GoOf(target); if (g != null) g.keep = true; }
-        public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Host.all.FirstOrDefault(c => !c.dead && type.IsInstanceOfType(c) && c.go.activeInHierarchy);
     }

@@ -252,7 +252,7 @@ namespace UnityEngine
         }
 
         /// <summary>Deep-copies the hierarchy; fields pointing inside it are re-pointed to the copies.</summary>
-        internal static Object Clone(Object o, Transform parent)
+        internal static Object Clone(Object o)
         {
             if (!Object.Alive(o)) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = GoOf(o);
@@ -267,8 +267,7 @@ namespace UnityEngine
             var g = CopyTree(src, map, made);
             foreach (var x in map.Values) if (x is Component k) Remap(k, map);
             g.name = src.name + "(Clone)";
-            if (parent != null) { g.tf.parentT = parent; parent.kids.Add(g.tf); }
-            else if (src.tf.parentT != null) { g.tf.localPosition = src.tf.position; g.tf.localRotation = src.tf.rotation; }
+            if (src.tf.parentT != null) { g.tf.localPosition = src.tf.position; g.tf.localRotation = src.tf.rotation; }
             foreach (var m in made)
             {
                 objects.Add(m);
