@@ -137,8 +137,8 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The die: a body with six face colliders named by their number, opposite faces adding up to 7, in front of the
-    /// camera's ray within the Dice layer's distance.
+    /// The die: a body with six face colliders on the Dice layer, named by their number, opposite faces adding up to 7,
+    /// on the camera's ray.
     /// </summary>
     static void BuildDice()
     {
@@ -152,6 +152,7 @@ public static class Scenes
             var face = new GameObject((i + 1).ToString());
             face.transform.SetParent(die.transform);
             face.transform.localPosition = faces[i];
+            face.layer = Host.Layers["Dice"];
             face.AddComponent<Collider>().radius = 0.3f;
         }
         Add<UIDice>("UIDice", null, d =>
@@ -160,7 +161,7 @@ public static class Scenes
             d.bodyDice = body;
             d.renderer = renderer;
             d.matDice = Enumerable.Range(0, 5).Select(i => new Material { name = "dice_" + i }).ToArray();
-            d.dicePosition = new Vector3(0, 0, -4f);
+            d.dicePosition = Vector3.zero;
             d.posPower = new[] { new Vector2(-100, 0), new Vector2(0, 50), new Vector2(100, 0) };
             d.anglePower = new[] { 45f, -45f };
         });

@@ -90,7 +90,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 
         imgSafes[0].sprite = imgSafe.sprite = imgSafes[1].sprite = texSafe[0];
         // Bet rounded up, e.g. a score of 1234 gives 123.4, which becomes 124.
-        reward = System.Math.Ceiling(GamePanel.Instance.Score * 0.1);
+        reward = System.Math.Ceiling(GamePanel.Instance.Score / 10);
 
         safes.interactable = true;
         btnClose.interactable = true;

@@ -211,9 +211,9 @@ public class TimeManager : SSingleton<TimeManager>
                 int h = GetHour(time);
                 int m = GetMinute(time);
                 int s = GetSecond(time);
-                if      (h > 0) StringUtil.AppendFormat(h < 10 ? "{0}h" : "{0}h ", h);
-                else if (m > 0) StringUtil.AppendFormat(m < 10 ? "{0}m" : "{0}m ", m);
-                else if (s > 0) StringUtil.AppendFormat(                "{0}s", s);
+                if      (h > 0) return StringUtil.AppendFormat(h < 10 ? "{0}h" : "{0}h ", h);
+                else if (m > 0) return StringUtil.AppendFormat(m < 10 ? "{0}m" : "{0}m ", m);
+                else if (s > 0) return StringUtil.AppendFormat(                "{0}s", s);
                 break;
         }
         return time.ToString();

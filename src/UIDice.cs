@@ -120,7 +120,7 @@ public class UIDice : MonoBehaviour
                     RaycastHit hit;
                     var position = tmDice.position;
                     position.z = -10f;
-                    if (Physics.Raycast(position, tmDice.position - position, out hit, LayerMask.NameToLayer("Dice")) && onDice != null)
+                    if (Physics.Raycast(position, tmDice.position - position, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Dice")) && onDice != null)
                     {
                         // Face colliders must be named by their number; int.Parse throws on any
                         // other name.
@@ -209,7 +209,7 @@ public class UIDice : MonoBehaviour
 
         tmDice.localPosition = dicePosition;
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * barPower.value;
-        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, -180f), Random.Range(-180f, -180f), Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, 180f), Random.Range(-180f, 180f), Random.Range(-180f, 180f));
 
         State = eDiceState.Roll;
 
@@ -238,7 +238,7 @@ public class UIDice : MonoBehaviour
     {
         tmDice.localPosition = dicePosition;
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * Random.value;
-        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, -180f), Random.Range(-180f, -180f), Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, 180f), Random.Range(-180f, 180f), Random.Range(-180f, 180f));
 
         State = eDiceState.Roll;
 

@@ -223,7 +223,7 @@ public class UIRoom : MonoBehaviour
             rtmRoom.anchoredPosition = pos;
         }
 
-        pos.y = -4f;
+        pos.y = Y_START;
         rtmRoom.anchoredPosition = pos;
     }
 }

@@ -666,7 +666,14 @@ public class UserData
         // finish first.
         FB.API("me?fields=name,locale", HttpMethod.GET, result_name =>
         {
-            Name = result_name.ResultDictionary["name"].ToString();
+            // A failed profile request keeps the profile as it was; the existence check goes on with the login's ID.
+            string name;
+            if (!Facebook.Unity.Utilities.TryGetValue(result_name.ResultDictionary, "name", out name))
+            {
+                CheckExist(LOGIN_FACEBOOK, FacebookID);
+                return;
+            }
+            Name = name;
             // Turns a locale such as "en_US" into "en-US"; the length-5 check then keeps the last
             // two letters lowercased, giving "us". Locales of any other length leave Locale
             // unchanged.
@@ -682,7 +689,7 @@ public class UserData
                 Image = texture;
                 GamePanel.Instance.imgProfile.texture = texture;
             });
-            // The existence check starts only after the Facebook profile has arrived, with the ID
+            // With a profile, the existence check starts only after it has arrived, with the ID
             // returned by the Graph API.
             CheckExist(LOGIN_FACEBOOK, FacebookID);
         });

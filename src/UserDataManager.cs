@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes; 
 using System.Security.Cryptography;
 using System.Text;
@@ -629,8 +630,8 @@ public class UserDataManager
 	{						
 		if (!cacheDouble.ContainsKey (key))
 		{
-            // Both double.ToString and double.Parse use the current culture's number format.
-            cacheDouble[key] = double.Parse(SecurityPlayerPrefs.GetString(key, defaultValue.ToString()));
+            // Stored in the invariant culture's round-trip form, so any device culture reads it back the same.
+            cacheDouble[key] = double.Parse(SecurityPlayerPrefs.GetString(key, defaultValue.ToString("R", CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
 		}
 		
 		return (double)cacheDouble[key];
@@ -638,7 +639,7 @@ public class UserDataManager
 	 
 	public static void SetDouble (string key, double value)
 	{
-		SecurityPlayerPrefs.SetString (key, value.ToString());
+		SecurityPlayerPrefs.SetString (key, value.ToString("R", CultureInfo.InvariantCulture));
 		cacheDouble [key] = value;		
 
         Callback(key, value);

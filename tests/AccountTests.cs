@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -42,6 +43,13 @@ public class AccountTests : GameTest
         Assert.Equal(12345, UserData.Current.Money);
         Assert.Equal(77, UserData.Current.Gem);
         Assert.Equal(4, UserData.Current.BuildingLevel[3]);
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
+        UserData.Current.Money = 1234.5;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        UserDataManager.ClearCache();
+        Assert.Equal(1234.5, UserData.Current.Money);
     }
 
     [Fact]

@@ -29,6 +29,7 @@ public class PlayTests : GameTest
         d.OnBtnRollPress();
         Assert.Equal(49, U.Rolls);
         d.OnBtnRollRelease();
+        Assert.NotEqual(new Vector3(-180f, -180f, -180f), d.bodyDice.angularVelocity);
         Assert.True(Until(() => d.State == UIDice.eDiceState.Result));
         Assert.True(d.bodyDice.IsSleeping());
         int face = int.Parse(d.tmDice.Cast<Transform>().OrderBy(t => t.position.z).First().name);

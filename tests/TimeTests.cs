@@ -40,6 +40,7 @@ public class TimeTests : GameTest
     {
         Assert.Equal("25:01:01", TimeManager.ToString(90061L, TimeManager.TimeFormat.HMS));
         Assert.Equal("10:05", TimeManager.ToString(605L, TimeManager.TimeFormat.MS));
+        Assert.Equal("1h", TimeManager.ToString(3725L, TimeManager.TimeFormat.Cooltime));
         Assert.Equal("2024-02-29", TimeManager.ToString(1709164800L + 86399, TimeManager.TimeFormat.Date));
         Assert.Equal(20240229, TimeManager.GetDate(1709164800L + 86399, false));
         Assert.Equal(20240301, TimeManager.GetDate(1709164800L + 86400, false));

@@ -37,6 +37,7 @@ namespace UnityEngine
         internal List<Component> comps = new();
         internal Transform tf;
         internal bool self = true, keep;
+        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }

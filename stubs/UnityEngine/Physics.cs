@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's physics, plainly: thrown bodies roll a while and land on a random face; rays hit spheres.
+// Stands in for the Unity engine's physics, plainly: thrown bodies roll a while and land on a random face; rays hit spheres on the masked layers.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -42,13 +42,13 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             var d = direction.normalized;
             foreach (var c in Host.all)
             {
-                if (c is not Collider k || k.dead || !k.enabled || !k.go.activeInHierarchy) continue;
+                if (c is not Collider k || k.dead || !k.enabled || !k.go.activeInHierarchy || (layerMask & 1 << k.go.layer) == 0) continue;
                 var s = k.transform.lossyScale;
                 float r = k.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
                 var m = origin - k.transform.position;
