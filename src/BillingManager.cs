@@ -52,12 +52,12 @@ public class BillingManager : MonoBehaviour
         if (result.isSuccess) {
             AndroidInAppPurchaseManager.Instance.RetrieveProducDetails();
 
-            AndroidInAppPurchaseManager.ActionRetrieveProducsFinished +=OnRetriveProductsFinised;
+            AndroidInAppPurchaseManager.ActionRetrieveProducsFinished +=OnRetrieveProductsFinished;
         }
     }
 
-    void OnRetriveProductsFinised (BillingResult result) {
-        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetriveProductsFinised;
+    void OnRetrieveProductsFinished (BillingResult result) {
+        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
 
         if(result.isSuccess) {
             // Owned purchases are re-verified so that purchases left unconsumed in earlier
@@ -129,8 +129,8 @@ public class BillingManager : MonoBehaviour
         string price = string.Empty;
 
         if((int)AppData.Platform == (int)AppData.ePlatform.Play_Store) {
-            GoogleProductTemplate android = AndroidInAppPurchaseManager.Instance.Inventory.GetProductDetails(item);
-            price = android == null ? string.Empty : android.Price.ToString();
+            GoogleProductTemplate product = AndroidInAppPurchaseManager.Instance.Inventory.GetProductDetails(item);
+            price = product == null ? string.Empty : product.Price.ToString();
         }
         // If the store gives no price, the local price is used, formatted with a leading backslash
         // and digit grouping. With neither, the result is empty.

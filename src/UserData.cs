@@ -677,9 +677,9 @@ public class UserData
             // Turns a locale such as "en_US" into "en-US"; the length-5 check then keeps the last
             // two letters lowercased, giving "us". Locales of any other length leave Locale
             // unchanged.
-            string local = result_name.ResultDictionary["locale"].ToString().Replace("_", "-");
-            if (local.Length == 5)
-                Locale = local.Substring(3, 2).ToLower();
+            string locale = result_name.ResultDictionary["locale"].ToString().Replace("_", "-");
+            if (locale.Length == 5)
+                Locale = locale.Substring(3, 2).ToLower();
             FacebookID = result_name.ResultDictionary["id"].ToString();
 
             Current.PictureURL = string.Format("http://graph.facebook.com/{0}/picture?type=square", Current.FacebookID);

@@ -234,7 +234,7 @@ public class UserDataManager
 	/// <summary>
 	/// Reads the stored ID on every call and only builds a new one when that read is empty. The ID
 	/// is the system language name followed by three hex numbers with no separators: seconds since
-	/// the pDT base, Time.time in microseconds, and a random number below 1000000000. For example,
+	/// the epoch base, Time.time in microseconds, and a random number below 1000000000. For example,
 	/// 1700000000 seconds and Time.time of 2.5 give "6553F100" and "2625A0".
 	/// </summary>
 	public static string GetUniqueID()
@@ -245,8 +245,8 @@ public class UserDataManager
 		{
 			System.Random random = new System.Random();
 
-			DateTime pDT = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
-		    double unixTime = (DateTime.UtcNow - pDT).TotalSeconds;
+			DateTime epoch = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
+		    double unixTime = (DateTime.UtcNow - epoch).TotalSeconds;
 
 			uniqueID += Application.systemLanguage;
 			uniqueID += string.Format("{0:X}", (int) ( Convert.ToInt32(unixTime) ));
@@ -444,7 +444,7 @@ public class UserDataManager
         callbacksFloat[key] -= callback;
     }
 
-    public static void SetFlaotValueChangedHandler(string key, OnFloatValueChanged callback)
+    public static void SetFloatValueChangedHandler(string key, OnFloatValueChanged callback)
     {
         if (!callbacksFloat.ContainsKey(key))
             callbacksFloat.Add(key, null);
@@ -624,7 +624,7 @@ public class UserDataManager
 		return GetDouble (key, 0.0);
 	}
 	
-	// PlayerPrefs doesn't support double either, so stone double as string too.
+	// PlayerPrefs doesn't support double either, so store double as string too.
 	// http://answers.unity3d.com/questions/815953/playerprefssetdouble-playerprefsgetdouble.html#answer-816525
 	public static double GetDouble (string key, double defaultValue)
 	{						
