@@ -114,7 +114,7 @@ public class AdPopup : BasePopup<AdPopup>
                         IgaworksManager.FirstTimeExperience(string.Format("AD_video_roll_random_{0}", rollAdCount), string.Empty);
                     }
                     else if(rollAdCount == 5)
-                        IgaworksManager.FirstTimeExperience(string.Format("AD_video_roll_random_5over"), string.Empty);
+                        IgaworksManager.FirstTimeExperience("AD_video_roll_random_5over", string.Empty);
 
                     if(rollAdCount == 1)
                         IgaworksManager.Retention("AD_video_roll_random_1", string.Empty);
@@ -138,7 +138,7 @@ public class AdPopup : BasePopup<AdPopup>
                         IgaworksManager.FirstTimeExperience(string.Format("AD_video_5rolls_{0}", rolls5AdCount), string.Empty);
                     }
                     else if (rolls5AdCount == 5)
-                        IgaworksManager.FirstTimeExperience(string.Format("AD_video_5rolls_5over"), string.Empty);
+                        IgaworksManager.FirstTimeExperience("AD_video_5rolls_5over", string.Empty);
 
                     if (rolls5AdCount == 1)
                         IgaworksManager.Retention("AD_video_5rolls_1", string.Empty);

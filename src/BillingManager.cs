@@ -31,8 +31,7 @@ public class BillingManager : MonoBehaviour
 
     void Start() {
         
-        // Both sides are cast to int, so only the underlying values are compared.
-        if ((int)AppData.Platform == (int)AppData.ePlatform.Play_Store) {
+        if (AppData.Platform == AppData.ePlatform.Play_Store) {
             //listening for purchase and consume events
             AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
             AndroidInAppPurchaseManager.ActionProductConsumed += OnProductConsumed;
@@ -120,7 +119,7 @@ public class BillingManager : MonoBehaviour
     public void Purchase(string item) {
         Purchasing = true;
 
-        if((int)AppData.Platform == (int)AppData.ePlatform.Play_Store) {
+        if(AppData.Platform == AppData.ePlatform.Play_Store) {
             AndroidInAppPurchaseManager.Instance.Purchase(item);
         }
     }
@@ -128,7 +127,7 @@ public class BillingManager : MonoBehaviour
     public string Price(string item) {
         string price = string.Empty;
 
-        if((int)AppData.Platform == (int)AppData.ePlatform.Play_Store) {
+        if(AppData.Platform == AppData.ePlatform.Play_Store) {
             GoogleProductTemplate product = AndroidInAppPurchaseManager.Instance.Inventory.GetProductDetails(item);
             price = product == null ? string.Empty : product.Price.ToString();
         }

@@ -198,11 +198,11 @@ public class TimeManager : SSingleton<TimeManager>
                 // The Unspecified kind is treated as UTC by ToLocalTime.
                 DateTime dt = new DateTime(new DateTime(1970, 1, 1).Ticks + time * TimeSpan.TicksPerSecond);    // time(Sec) to ticks
                 if (local) dt = dt.ToLocalTime();
-                return string.Format("{0}", dt.ToString("yyyy-MM-dd"));
+                return dt.ToString("yyyy-MM-dd");
             case TimeFormat.DateTime:
                 dt = new DateTime(new DateTime(1970, 1, 1).Ticks + time * TimeSpan.TicksPerSecond);             // time(Sec) to ticks
                 if (local) dt = dt.ToLocalTime();
-                return string.Format("{0}", dt.ToString("yyyy-MM-dd HH:mm:ss"));
+                return dt.ToString("yyyy-MM-dd HH:mm:ss");
             case TimeFormat.MS:
                 return string.Format("{0:00}:{1:00}",
                                      GetMinute(time), 

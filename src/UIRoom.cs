@@ -149,7 +149,7 @@ public class UIRoom : MonoBehaviour
         // changes redraw nothing until Type is set again.
         UserDataManager.AddDoubleValueChangedHandler("key_user_high_score", (value) =>
         {
-            switch (Mathf.CeilToInt(type / 10))
+            switch (type / 10)
             {
                 case 1: 
                     Value = (type % 10 * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[0] * 0.5f) * value) / 10000d;

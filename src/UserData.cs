@@ -226,7 +226,6 @@ public class UserData
         // negative count.
         set
         {
-            var delta = Rolls - value;
             if (value < 0)
                 UserDataManager.SetInt(KEY_ROLLS, 0);
             else

@@ -249,7 +249,7 @@ public class UserDataManager
 		    double unixTime = (DateTime.UtcNow - epoch).TotalSeconds;
 
 			uniqueID += Application.systemLanguage;
-			uniqueID += string.Format("{0:X}", (int) ( Convert.ToInt32(unixTime) ));
+			uniqueID += string.Format("{0:X}", Convert.ToInt32(unixTime));
 			// Convert.ToInt64 rounds rather than truncates; it does not overflow at any play time.
 			uniqueID += string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000));
 			uniqueID += string.Format("{0:X}", random.Next(1000000000));
