@@ -137,19 +137,19 @@ public class LoadingPanel : MonoBehaviour
         {
             GetFacebookInfo();
         }
-        else if (UserData.Current.LoginType == 1)
+        else if (UserData.Current.LoginType == UserData.LOGIN_GUEST)
         {
-            loginType = 1;
+            loginType = UserData.LOGIN_GUEST;
             UserData.Image = null;
             Login();
         }
-        else if (UserData.Current.LoginType == 3 || UserData.LastLogin == 3)
+        else if (UserData.Current.LoginType == UserData.LOGIN_GOOGLE || UserData.LastLogin == UserData.LOGIN_GOOGLE)
         {
             if (GooglePlayConnection.Instance.IsConnected)
             {
                 UserData.Current.GoogleID = GooglePlayManager.Instance.player.playerId;
                 UserData.Current.Name = GooglePlayManager.Instance.player.name;
-                loginType = 3;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             }
             else
@@ -210,11 +210,11 @@ public class LoadingPanel : MonoBehaviour
             // clears FacebookID, guest (1) changes neither.
             switch (loginType)
             {
-            case 2:
+            case UserData.LOGIN_FACEBOOK:
                 UserData.Current.GoogleID = string.Empty;
                 UserData.Current.PictureURL = string.Format("http://graph.facebook.com/{0}/picture?type=square", UserData.Current.FacebookID);
                 break;
-            case 3:
+            case UserData.LOGIN_GOOGLE:
                 UserData.Current.FacebookID = string.Empty;
                 UserData.Current.PictureURL = GooglePlayManager.Instance.player.iconImageUrl;
                 break;
@@ -240,7 +240,7 @@ public class LoadingPanel : MonoBehaviour
             {
                 UserData.Current.GoogleID = GooglePlayManager.Instance.player.playerId;
                 UserData.Current.Name = GooglePlayManager.Instance.player.name;
-                loginType = 3;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             }
             else
@@ -265,7 +265,7 @@ public class LoadingPanel : MonoBehaviour
             break;
         case 2:
             UserData.Current.Name = "Guest";
-            loginType = 1;
+            loginType = UserData.LOGIN_GUEST;
             UserData.Image = null;
             Login();
             break;
@@ -285,7 +285,7 @@ public class LoadingPanel : MonoBehaviour
             GooglePlayManager.Instance.player.SmallPhotoLoaded += delegate(Texture2D obj)
             {
                 UserData.Image = obj;
-                loginType = 3;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             };
         }
@@ -309,7 +309,7 @@ public class LoadingPanel : MonoBehaviour
             }
             UserData.Current.FacebookID = result_name.ResultDictionary["id"].ToString();
             UserData.Current.PictureURL = string.Format("http://graph.facebook.com/{0}/picture?type=square", UserData.Current.FacebookID);
-            loginType = 2;
+            loginType = UserData.LOGIN_FACEBOOK;
 
             // Login waits for the profile picture download.
             ResourceCache.DownloadImage(UserData.Current.PictureURL, delegate (Texture2D texture)

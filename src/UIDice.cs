@@ -294,8 +294,8 @@ public class UIDice : MonoBehaviour
 
     public void ChangeDice()
     {
-        // matDice needs a material for every value of UpgradeLevel[1].
-        renderer.material = matDice[UserData.Current.UpgradeLevel[1]];
+        // matDice needs a material for every value of the dice upgrade level.
+        renderer.material = matDice[UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]];
     }
 
     #endregion

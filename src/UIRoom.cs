@@ -78,16 +78,16 @@ public class UIRoom : MonoBehaviour
                 case 1:
                     imgRoom.sprite = RoomManager.Instance.texWhite[0];
                     imgIcon.sprite = RoomManager.Instance.texWhite[type % 10];
-                    // Type 12, League 1, UpgradeLevel[0] 2 and HighScore 5000 give
+                    // Type 12, League 1, player upgrade 2 and HighScore 5000 give
                     // 2*100*10*2*5000/10000 = 2000.
-                    Value = (type % 10 * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[0] * 0.5f) * UserData.Current.HighScore) / 10000d;
+                    Value = (type % 10 * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] * 0.5f) * UserData.Current.HighScore) / 10000d;
                     txtValue.text = string.Format("+${0:N0}", Value);
                     break;
                 case 2:
                     imgRoom.sprite = RoomManager.Instance.texWhite[0];
                     imgIcon.sprite = RoomManager.Instance.texWhite[type % 10];
-                    // Type 22 with UpgradeLevel[0] 2 gives 3*0.01*2 = 0.06, shown as "+6%".
-                    Value = (((type % 10) + 1) * 0.01f) * (1f + UserData.Current.UpgradeLevel[0] * 0.5f);
+                    // Type 22 with player upgrade 2 gives 3*0.01*2 = 0.06, shown as "+6%".
+                    Value = (((type % 10) + 1) * 0.01f) * (1f + UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] * 0.5f);
                     txtValue.text = string.Format("+{0:N0}%", Value * 100);
                     break;
                 case 3:
@@ -147,12 +147,12 @@ public class UIRoom : MonoBehaviour
     {
         // Only flat money tiles (categories 1 and 3) follow high score changes. League or upgrade
         // changes redraw nothing until Type is set again.
-        UserDataManager.AddDoubleValueChangedHandler("key_user_high_score", (value) =>
+        UserDataManager.AddDoubleValueChangedHandler(UserData.KEY_HIGH_SCORE, (value) =>
         {
             switch (type / 10)
             {
                 case 1: 
-                    Value = (type % 10 * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[0] * 0.5f) * value) / 10000d;
+                    Value = (type % 10 * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] * 0.5f) * value) / 10000d;
                     txtValue.text = string.Format("+${0:N0}", Value);
                     break;
                 case 3:

@@ -106,7 +106,7 @@ public class PlayTests : GameTest
     {
         StartGame();
         U.League = league;
-        U.UpgradeLevel[0] = upgrade;
+        U.UpgradeLevel[UserData.UPGRADE_PLAYER] = upgrade;
         U.HighScore = high;
         U.BuildingCount = buildings;
         var room = Player.Instance.rooms[1];
